@@ -206,6 +206,8 @@ public static class Program
         sender.indexToInit = 27;
         sender.direction = Vector2.right;
         sender.channel = 0;
+        sender.spawnAudio = new AudioClip();
+        gm.gameOverAudio = gm.winAudio = new AudioClip();
 
         GameObject dragObject = Make("DragController");
         dragObject.AddComponent<AudioSource>();
@@ -215,6 +217,7 @@ public static class Program
         drag.currentElement = shadow.AddComponent<SpriteRenderer>();
         drag.slotBaseColor = new Color32(128, 128, 128, 255);
         drag.slotHighlightColor = new Color32(255, 255, 0, 255);
+        drag.pickAudio = drag.cancelDragAudio = drag.placeAudio = new AudioClip();
         drag.shadowImages = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
         TurnComponent turnLeft = Part<TurnComponent>(1, "Turn left", "Turns a pulse 90 degrees to the left.");
         turnLeft.turnRight = false;
