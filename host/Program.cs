@@ -278,9 +278,9 @@ public class UiElement : Component
 
     public void Hover(bool on)
     {
-        var rect = (RectTransform)transform;
         if (drag == null)
             return;
+        var rect = (RectTransform)transform;
         if (id < 0 && on)
             drag.highlightSlotOn(rect);
         else if (id < 0)

@@ -1,7 +1,6 @@
 // Plain stand-in for the Unity engine, not the engine itself: rendering, sound, particles, physics, camera, input,
 // UI and scenes, plainly, with only the members that src/ and host/ call. Nothing is drawn and nothing sounds.
 using System;
-using UnityEngine;
 
 namespace UnityEngine
 {
