@@ -143,8 +143,8 @@ public class GM : MonoBehaviour
         blinkPanel.CrossFadeAlpha(0.5f, 0.5f, false);
         yield return new WaitForSeconds(0.5f);
         blinkPanel.CrossFadeAlpha(0f, 0.5f, false);
-        blinkPanel.gameObject.SetActive(false);
         yield return new WaitForSeconds(2f);
+        blinkPanel.gameObject.SetActive(false);
 
         // Loads the next scene in build order.
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);

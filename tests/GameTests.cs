@@ -127,6 +127,8 @@ public class GameTests
             Run("wait 0.1");
         Assert.True(Find("ready").GetComponent<ParticleSystem>().isPlaying);
         Assert.False(GameObject.FindGameObjectWithTag("GM").GetComponent<GM>().canClick);
+        Run("wait 0.7");
+        Assert.True(Find("Blink").activeSelf);
         Run("wait 3");
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
     }
