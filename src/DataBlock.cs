@@ -28,7 +28,7 @@ public class DataBlock : MonoBehaviour
     /// With lifeTime 3 this is about 33.3 power per second, so a full 100 block drops to the 10
     /// cutoff in about 2.7 seconds.
     /// </summary>
-    private float powerLossPerSecond    = 100f * (1f / lifeTime);
+    private float powerLossPerSecond    = maxPower * (1f / lifeTime);
     private float powerShrinkFactor     = 125f;
     // != to 100 since a factor 0.2 is added and min size would be lifeTime * 1.2
 

@@ -111,7 +111,7 @@ public class Receiver : MonoBehaviour
         }
 
         // Colour fades to black as power drops, e.g. 50 power gives the halfway colour.
-        mySprite.color = Color32.Lerp(ggColor, originalColor, currentPower/100f);
+        mySprite.color = Color32.Lerp(ggColor, originalColor, currentPower/maxPower);
     }
 
     private void setGGParticle(ParticleSystem myPart, bool active)
@@ -149,7 +149,7 @@ public class Receiver : MonoBehaviour
             {
                 // A full 100 pulse adds 20, capped at 100.
                 currentPower += dataBlockIn.power / 5f;
-                currentPower = Mathf.Min(currentPower, 100f);
+                currentPower = Mathf.Min(currentPower, maxPower);
             }
             else
             {
