@@ -20,14 +20,13 @@ public class TurnComponent : DataComponent
         if (componentDirection == dataBlockIn.direction)
         {
             base.executeComponent(dataBlockIn);
-            float newPower = dataBlockIn.power;
             // For direction (1,0) this gives (0,-1); turnRight false negates it to (0,1).
             Vector3 newDir = Vector3.Cross(componentDirection, Vector3.forward);
             newDir = turnRight ? newDir : -newDir;
 
             DataBlock myBlock = myGM.poolController.getDataBlock();
             myBlock.transform.localPosition = transform.position + newDir * positionOffset;
-            myBlock.initDataBlock(newPower, newDir, currentChannel);
+            myBlock.initDataBlock(dataBlockIn.power, newDir, currentChannel);
         }
 
         dataBlockIn.ggBlock();
