@@ -86,12 +86,12 @@ public class Receiver : MonoBehaviour
         if (currentPower >= 95)
         {
             isReady = true;
-            setGGParticle(readyParticle, true);
+            setParticle(readyParticle, true);
         }
         else if (currentPower >= 80)
         {
             isReady = false;
-            setGGParticle(readyParticle, true);
+            setParticle(readyParticle, true);
         }
         else if (currentPower <= 0)
         {
@@ -101,20 +101,20 @@ public class Receiver : MonoBehaviour
         else if (currentPower <= 25)
         {
             isReady = false;
-            setGGParticle(ggParticle, true);
+            setParticle(ggParticle, true);
         }
         else
         {
             isReady = false;
-            setGGParticle(ggParticle, false);
-            setGGParticle(readyParticle, false);
+            setParticle(ggParticle, false);
+            setParticle(readyParticle, false);
         }
 
         // Colour fades to black as power drops, e.g. 50 power gives the halfway colour.
         mySprite.color = Color32.Lerp(ggColor, originalColor, currentPower/maxPower);
     }
 
-    private void setGGParticle(ParticleSystem myPart, bool active)
+    private void setParticle(ParticleSystem myPart, bool active)
     {
         if(active && myPart.isPlaying)
             return;
