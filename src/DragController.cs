@@ -111,19 +111,19 @@ public class DragController : MonoBehaviour
                     return;
 
                 currentGO = hit.transform.gameObject;
-                DataComponent dataCompMethod = hit.transform.GetComponent<DataComponent>();
+                DataComponent dataComponent = hit.transform.GetComponent<DataComponent>();
 
                 // IDs 0 to 3 are fixed parts; switchers use 4 plus their channel, so a channel-2
                 // switcher drags as ID 6.
                 int switcherForIndex = 0;
-                if (dataCompMethod.elementID >= 4)
+                if (dataComponent.elementID >= 4)
                 {
                     SwitcherComponent switchClass = hit.transform.GetComponent<SwitcherComponent>();
                     switcherForIndex = switchClass.switcherChannel;
                 }
 
                 closeOptions();
-                generalStartDrag(dataCompMethod.elementID + switcherForIndex);
+                generalStartDrag(dataComponent.elementID + switcherForIndex);
                 currentElement.transform.rotation = hit.transform.rotation;
             }
         }
